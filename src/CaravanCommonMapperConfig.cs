@@ -41,7 +41,8 @@ namespace Daltatra.Caravan.Common
                 .ConvertUsing((str, c) => Enum.TryParse(str, true, out LogLevel l) ? l : LogLevel.Debug);
 
             // LogLevel-from-NLog
-            CreateMap<NLog.LogLevel, LogLevel>();
+            CreateMap<NLog.LogLevel, LogLevel>()
+                .ConvertUsing((nlogLevel, c) => Enum.Parse<LogLevel>(nlogLevel.Name));
 
             // LogLevel-to-NLog
             CreateMap<LogLevel, NLog.LogLevel>()

@@ -23,7 +23,7 @@ namespace Daltatra.Caravan.Common.Diagnostics
         /// <param name="result">Target object where execution statistics will be stored.</param>
         public PerfMonitor(PerfResult result)
         {
-            RaiseArgumentNullException.IfIsNull(result, nameof(result), "Result object is mandatory and cannot be null");
+            Raise.ArgumentNullException.IfIsNull(result, nameof(result), "Result object is mandatory and cannot be null");
             _result = result;
             // Measuring starts as soon as the monitor is built.
             Restart();
@@ -35,6 +35,7 @@ namespace Daltatra.Caravan.Common.Diagnostics
         public void Sample()
         {
             _result.Elapsed = _stopwatch.Elapsed;
+            CurrentProcess.Refresh();
             _result.WorkingSetBytes = CurrentProcess.WorkingSet64;
             // This can be negative when the process released memory since Restart.
             _result.WorkingSetDeltaBytes = _result.WorkingSetBytes - _initialWorkingSet;
@@ -47,6 +48,7 @@ namespace Daltatra.Caravan.Common.Diagnostics
         {
             // The baseline is read before the clock restarts, so the cost of reading it stays out
             // of the timed span.
+            CurrentProcess.Refresh();
             _initialWorkingSet = CurrentProcess.WorkingSet64;
             _stopwatch.Restart();
         }
