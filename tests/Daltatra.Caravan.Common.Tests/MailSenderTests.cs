@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Common.Logging.Simple;
 using Daltatra.Caravan.Common.MailSender;
@@ -64,6 +65,33 @@ namespace Daltatra.Caravan.Common.Tests
             Assert.Equal(2, _server.ReceivedEmailCount);
             Assert.Equal("first", ReceivedMail("sync").TextBody.Trim());
             Assert.Equal("second", ReceivedMail("async").TextBody.Trim());
+        }
+
+        [Fact]
+        public async Task SmtpClientsAuthenticateOnlyWhenAUserNameIsSet()
+        {
+            var anonymousParameters = Parameters;
+            anonymousParameters.Password = "secret";
+            var anonymous = new SmtpMailSender(anonymousParameters, new NoOpLogger(), new NotSupportedMailTemplatesManager());
+            var namedParameters = Parameters;
+            namedParameters.UserName = "ann";
+            namedParameters.Password = "secret";
+            var named = new SmtpMailSender(namedParameters, new NoOpLogger(), new NotSupportedMailTemplatesManager());
+
+            // The test server serves one connection at a time, so each client disconnects first.
+            foreach (var (sender, authenticated) in new[] { (anonymous, false), (named, true) })
+            {
+                using (var client = sender.SmtpClientBuilder())
+                {
+                    Assert.Equal(authenticated, client.IsAuthenticated);
+                    client.Disconnect(true);
+                }
+                using (var client = await sender.AsyncSmtpClientBuilder(CancellationToken.None))
+                {
+                    Assert.Equal(authenticated, client.IsAuthenticated);
+                    await client.DisconnectAsync(true);
+                }
+            }
         }
 
         [Fact]
