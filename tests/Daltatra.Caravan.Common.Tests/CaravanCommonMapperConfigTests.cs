@@ -50,9 +50,7 @@ namespace Daltatra.Caravan.Common.Tests
         [Fact]
         public void LogLevelOutsideTheSevenIsRejected()
         {
-            var error = Record.Exception(() => CaravanCommonMapperConfig.Mapper.Map<NLog.LogLevel>(LogLevel.All));
-
-            Assert.IsType<ArgumentOutOfRangeException>(error.GetBaseException());
+            Assert.Throws<ArgumentOutOfRangeException>(() => CaravanCommonMapperConfig.Mapper.Map<NLog.LogLevel>(LogLevel.All));
         }
 
         [Fact]
