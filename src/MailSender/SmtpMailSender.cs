@@ -87,7 +87,16 @@ namespace Daltatra.Caravan.Common.MailSender
           // ignored.
           Log.Trace($"SMTP client is authenticating with user name {parameters.UserName}...");
           var cred = new NetworkCredential(parameters.UserName, parameters.Password);
-          client.Authenticate(cred);
+          try
+          {
+            client.Authenticate(cred);
+          }
+          catch
+          {
+            // A client that fails to authenticate is released here, as no caller gets it.
+            client.Dispose();
+            throw;
+          }
           Log.Trace($"SMTP client is authenticated with user name {parameters.UserName}");
         }
 
@@ -114,7 +123,16 @@ namespace Daltatra.Caravan.Common.MailSender
         {
           Log.Trace($"SMTP client is authenticating with user name {parameters.UserName}...");
           var cred = new NetworkCredential(parameters.UserName, parameters.Password);
-          await client.AuthenticateAsync(cred, cancellationToken).ConfigureAwait(false);
+          try
+          {
+            await client.AuthenticateAsync(cred, cancellationToken).ConfigureAwait(false);
+          }
+          catch
+          {
+            // A client that fails to authenticate is released here, as no caller gets it.
+            client.Dispose();
+            throw;
+          }
           Log.Trace($"SMTP client is authenticated with user name {parameters.UserName}");
         }
 

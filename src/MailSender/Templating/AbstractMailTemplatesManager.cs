@@ -34,10 +34,10 @@ namespace Daltatra.Caravan.Common.MailSender.Templating
             get { return _lruCacheCapacity; }
             set
             {
-                _lruCacheCapacity = value;
-                // The new cache throws for a value below 1, and it does so before the field is
+                // The new cache throws for a value below 1, and it does so before either field is
                 // reassigned.
                 _lruCache = new ConcurrentLRUCache<string, Template>(value);
+                _lruCacheCapacity = value;
             }
         }
 
