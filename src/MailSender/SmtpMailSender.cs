@@ -152,13 +152,10 @@ namespace Daltatra.Caravan.Common.MailSender
     {
       Raise.ArgumentNullException.IfIsNull(clientBuilder, nameof(clientBuilder));
 
-      // The local copy is what the lambdas capture.
-      var safeClientBuilder = clientBuilder;
-
-      SmtpClientBuilder = safeClientBuilder;
+      SmtpClientBuilder = clientBuilder;
       // The synchronous builder runs inline and the token is ignored, so connection work still
       // blocks the caller.
-      AsyncSmtpClientBuilder = (ct) => Task.FromResult(safeClientBuilder());
+      AsyncSmtpClientBuilder = (ct) => Task.FromResult(clientBuilder());
     }
 
     /// <summary>
@@ -173,11 +170,9 @@ namespace Daltatra.Caravan.Common.MailSender
     {
       Raise.ArgumentNullException.IfIsNull(clientBuilder, nameof(clientBuilder));
 
-      var safeClientBuilder = clientBuilder;
-
       // Calling .Result blocks, and any failure comes wrapped in an AggregateException.
-      SmtpClientBuilder = () => safeClientBuilder(CancellationToken.None).Result;
-      AsyncSmtpClientBuilder = safeClientBuilder;
+      SmtpClientBuilder = () => clientBuilder(CancellationToken.None).Result;
+      AsyncSmtpClientBuilder = clientBuilder;
     }
 
     /// <summary>
